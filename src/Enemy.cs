@@ -102,7 +102,7 @@ namespace Game
                 // the last direction is used anyway.
                 for (int i = 0; i < 100; i++)
                 {
-                    if (Physics.Raycast(transform.position, newpos, Mathf.Infinity, LayerMask.GetMask(new string[] { "Mouth" }))) 
+                    if (Physics2D.Raycast(transform.position, newpos, Mathf.Infinity, LayerMask.GetMask(new string[] { "Mouth" }))) 
                     {
                         newpos = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
                         newpos.Normalize();
