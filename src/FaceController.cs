@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.U2D;
+using PridaVik.Tools;
 
 namespace Game
 {
@@ -32,6 +33,8 @@ namespace Game
 
             // Starts at full so the face begins calm and the laugh morph begins at 1.
             Anger = _maxAnger;
+
+            new StateMachine<FaceController>(this, GetComponents<StateMonoBehaviour<FaceController>>()).Switch(typeof(FaceStateIdle));
         }
 
         /// <summary>
