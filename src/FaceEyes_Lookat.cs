@@ -37,10 +37,8 @@ namespace Game
             
             float t = Mathf.Lerp(0, _irisMaxDistance, Mathf.Clamp01(Vector2.Distance(transform.position, _playerTrans.position) / _playerMaxDistance));
 
-            // The z term multiplied by t always comes out as -0.03, keeping the iris in front at a
-            // fixed depth. When the player is exactly on the eye, t is 0 and the division yields a
-            // non-finite value.
-            _irisTrans.localPosition = new Vector3(dir.x, dir.y, -(0.03f / t)) * t;
+            // z stays at -0.03, keeping the iris in front at a fixed depth.
+            _irisTrans.localPosition = new Vector3(dir.x * t, dir.y * t, -0.03f);
         }
 
         private void OnCollisionEnter2D(Collision2D other)

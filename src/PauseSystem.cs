@@ -48,8 +48,7 @@ public class PauseSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Always restores normal time. Scenes loaded by the other buttons keep whatever timeScale is
-    /// current.
+    /// Always restores normal time, as the buttons that load a scene do.
     /// </summary>
     public void Resume()
     {
@@ -67,11 +66,13 @@ public class PauseSystem : MonoBehaviour
 
     public void MainMenu()
     {
+        Time.timeScale = 1.0f;
         SceneManager.LoadScene("MainMenu");
     }
 
     public void StartGame()
     {
+        Time.timeScale = 1.0f;
         SceneManager.LoadScene("Gameplay");
     }
 }
