@@ -11,7 +11,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
 
         public void Play() => Console.WriteLine($"[speaker] {(loop ? "music" : "sound")} {clip?.name}");

@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
         internal override Vector2 extents => size / 2;
     }
 
@@ -111,7 +111,7 @@ namespace UnityEngine
             var circleB = b as CircleCollider2D;
             if (circleA != null && circleB != null)
             {
-                normal = d.magnitude > 0 ? d.normalized : Vector2.up;
+                normal = d.magnitude > 0 ? d.normalized : new Vector2(0, 1);
                 depth = circleA.radius + circleB.radius - d.magnitude;
                 return depth > 0;
             }
