@@ -50,12 +50,11 @@ namespace UnityEngine
     {
         static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 
-        static List<Collider2D> Colliders() => Engine.Objects.Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.enabled).ToList();
+        static List<Collider2D> Colliders() => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
 
         internal static void Step(float dt)
         {
-            foreach (var body in Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody2D>())
+            foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
                 body.transform.position += (Vector3)(body.velocity * dt);
 
             var colliders = Colliders();
