@@ -33,6 +33,7 @@ namespace Game
         [SerializeField] List<Transform> _spawnPoints = new List<Transform>();
         [SerializeField] List<Wave> _waves = new List<Wave>();
         int _waveIndex;
+        bool _spawning;
 
         public int Score { get; private set; }
 
@@ -92,9 +93,9 @@ namespace Game
             Score++;
             SoundManager.PlaySound(_sheepSound);
             _aliveEnemies.Remove(enemy);
-            // Removing the last alive enemy starts the shader transition and the next wave
-            // together.
-            if(_aliveEnemies.Count < 1)
+            // Removing the last alive enemy, once the wave has spawned them all, starts the shader
+            // transition and the next wave together.
+            if(_aliveEnemies.Count < 1 && !_spawning)
             {
                 StartCoroutine(Transition());
                 StartCoroutine(SpawnNextWave());
@@ -123,6 +124,7 @@ namespace Game
             }
             // Post-increment leaves _waveIndex as the 1-based number shown on the wave counter.
             Wave wave = _waves[_waveIndex++];
+            _spawning = true;
 
             UIManager.Singleton.UpdateWaveCounter(_waveIndex);
             UIManager.Singleton.Punch();
@@ -142,7 +144,7 @@ namespace Game
             {
                 // EnemyCount must not exceed _spawnPoints.Count. Otherwise no unused index remains
                 // and the retry loop never ends.
-                int index = UnityEngine.Random.Range(0, wave.EnemyCount);
+                int index = UnityEngine.Random.Range(0, _spawnPoints.Count);
                 while (usedSpawnPoints.Contains(index))
                     index = UnityEngine.Random.Range(0, _spawnPoints.Count);
                 yield return new WaitForSeconds(0.5f);
@@ -157,6 +159,7 @@ namespace Game
             }
             SoundManager.PlaySound(_closeSound);
             _levelRenderer.sprite = _spriteClosed;
+            _spawning = false;
         }
 
         IEnumerator Transition()

@@ -305,11 +305,14 @@ public class GameTests
     [Fact]
     public void Eating_every_sheep_runs_the_next_wave_and_the_last_wave_wins_the_game()
     {
-        Load(1, 1.7f);
+        Load(1, 1.1f);
         var gm = Find<GameManager>();
         var crowd = Get<Transform[]>(gm, "_groupsToMoveWhenGoal")[0];
         var start = crowd.position;
         Shader.SetGlobalFloat("_Transition", 0);
+        Feed();
+        Assert.Equal("Wave 1", Scenes.WaveText.text);
+        Do("wait 0.6");
         Assert.Contains("sound Baa", Feed());
         Assert.Equal(2, gm.Score);
         Do("wait 0.5");
