@@ -93,7 +93,7 @@ namespace Game
                     _startedAimingFrom.position = new Vector3(_startedAimingFrom.position.x, _startedAimingFrom.position.y, -0.5f);
                     _once = false;
                 }
-                if (!_aiming && !_cd)
+                if (!_aiming && !_cd && Time.timeScale > 0)
                 {
                     SoundManager.PlaySound(_startPullingBackSound,3f);
                     _aiming = true;
@@ -132,11 +132,12 @@ namespace Game
 
                 StartCoroutine(Cooldown(interpolation));
 
-                _once = true;
                 // Clears both preview lines so nothing shows until the next aim.
                 _previewLine.positionCount = 0;
                 _previewLine2.positionCount = 0;
             }
+            if (Input.GetMouseButtonUp(0))
+                _once = true;
 
             // The visual was detached in Start, so it eases toward the body rather than snapping
             // to it.

@@ -82,6 +82,11 @@ public class GameTests
         Assert.Equal(1f, Time.timeScale);
         Do("up", "wait 0.2");
         Assert.Equal(0, Shader.GetGlobalInt("_CD"));
+        Do("key Escape", "down");
+        Assert.Equal(0f, Time.timeScale);
+        Do("up", "key Escape", Mouse(0, 0), "down", Mouse(-2, 0), "up");
+        Assert.Equal(15, Ball.velocity.x, 2);
+        Assert.Equal(0, Ball.velocity.y, 2);
     }
 
     [Fact]
