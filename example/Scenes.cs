@@ -57,7 +57,7 @@ public static class Scenes
         player.tag = "Player";
         player.layer = PlayerLayer;
         player.GetComponent<CircleCollider2D>().radius = 1.25f;
-        Set(player.GetComponent<BouncingObject>(), "_drag", 0.3f);
+        Set(player.GetComponent<BouncingObject>(), "_drag", 18f);
         var visual = Make("Visual", 0, -6, player.transform, typeof(PlayerRollingVisual));
         Set(visual.GetComponent<PlayerRollingVisual>(), "_playerRb", player.GetComponent<Rigidbody2D>(), "_rollingTrans", Make("Roll", 0, -6, visual.transform).transform,
             "_rollingFX", Make("Trail", 0, -6, visual.transform).transform, "_rollingMaxVel", 30f, "_rollingMaxSpeed", 1000f);
@@ -129,7 +129,7 @@ public static class Scenes
         sheep.tag = "Enemy";
         sheep.layer = SheepLayer;
         sheep.GetComponent<CircleCollider2D>().radius = 1;
-        Set(sheep.GetComponent<BouncingObject>(), "_drag", 0.02f);
+        Set(sheep.GetComponent<BouncingObject>(), "_drag", 1.2f);
         Set(sheep.GetComponent<Enemy>(), "_force", 3f, "_moveWaitMin", 1f, "_moveWaitMax", 3f, "_deathEffect", deathEffect,
             "_rollingTrans", Make("Roll", 0, 0, sheep.transform).transform, "_rollingFX", Make("Trail", 0, 0, sheep.transform).transform,
             "_rollingMaxVel", 15f, "_rollingMaxSpeed", 720f);

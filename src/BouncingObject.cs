@@ -25,9 +25,9 @@ namespace Game
 
             var velocity = _rigidbody.velocity;
 
-            // Clamping at zero stops the object rather than reversing it: speed 3 with drag 5
-            // gives 0.
-            var currentSpeed = Mathf.Max(0, velocity.magnitude - _drag);
+            // _drag is the speed lost per second of scaled time. Clamping at zero stops the object
+            // rather than reversing it.
+            var currentSpeed = Mathf.Max(0, velocity.magnitude - _drag * Time.deltaTime);
 
             // A zero velocity normalizes to zero, so a stopped object stays still.
             var normalizedVelocity = velocity.normalized;

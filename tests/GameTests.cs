@@ -179,6 +179,8 @@ public class GameTests
         Do("wait 0.02");
         Assert.Equal(4.7f, Ball.velocity.magnitude, 3);
         Assert.Equal(0.6f, Ball.velocity.normalized.x, 3);
+        Engine.Frame(1 / 30f);
+        Assert.Equal(4.1f, Ball.velocity.magnitude, 3);
         Ball.velocity = new Vector2(0.2f, 0);
         Do("wait 0.02");
         Assert.Equal(0, Ball.velocity.x);
