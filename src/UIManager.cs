@@ -34,6 +34,7 @@ public class UIManager : MonoBehaviour
 
     public void ReloadGame()
     {
+        Time.timeScale = 1.0f;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 }

@@ -397,7 +397,8 @@ public class GameTests
         Load(1, 1.7f);
         Feed();
         Find<GameManager>().EndGame();
-        Do("click Retry", "wait 0.1");
+        Do("key Escape", "click Retry", "wait 0.1");
+        Assert.Equal(1f, Time.timeScale);
         Assert.False(Panel("EndScreen").activeSelf);
         Assert.True(Find<PlayerController>().Alive);
         Assert.Equal(0, Find<GameManager>().Score);
