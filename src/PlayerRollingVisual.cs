@@ -49,6 +49,7 @@ namespace Game
             else
             {
                 _rollingTrans.DOLocalRotate(Vector3.zero, 0.2f);
+                localRot = Vector3.zero;
             }
         }
     }
