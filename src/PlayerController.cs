@@ -216,7 +216,7 @@ namespace Game
             SoundManager.PlaySound(_wallHitSound[UnityEngine.Random.Range(0, _wallHitSound.Length)]);
             CameraShake.ShakeOnce(0.05f, 10, Vector3.one * 0.3f);
             // Places the particle one unit ahead along the current velocity.
-            Instantiate(_hitWallParticle, (Vector2)transform.position + (Vector2)_rigidbody.velocity.normalized, Quaternion.identity);
+            Instantiate(_hitWallParticle, (Vector2)transform.position + _rigidbody.velocity.normalized, Quaternion.identity);
         }
     }
 }
