@@ -103,7 +103,7 @@ namespace Game
                 // the last direction is used anyway.
                 for (int i = 0; i < 100; i++)
                 {
-                    if (Physics2D.Raycast(transform.position, newpos, Mathf.Infinity, LayerMask.GetMask(new string[] { "Mouth" }))) 
+                    if (Physics2D.Raycast(transform.position, newpos, Mathf.Infinity, LayerMask.GetMask("Mouth"))) 
                     {
                         newpos = new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
                         newpos.Normalize();
