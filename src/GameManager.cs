@@ -149,7 +149,7 @@ namespace Game
                     index = UnityEngine.Random.Range(0, _spawnPoints.Count);
                 yield return new WaitForSeconds(0.5f);
                 usedSpawnPoints.Add(index);
-                var newparticle = Instantiate(particle, _spawnPoints[index].position, Quaternion.identity);
+                Instantiate(particle, _spawnPoints[index].position, Quaternion.identity);
 
                 yield return new WaitForSeconds(0.1f);
                 // Range(0,7) < 1 gives a 1-in-7 chance of spawning _mickeyPrefab.
